@@ -8,6 +8,8 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.Windows;
 using Autodesk.Internal.Windows;
 
+using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
+
 namespace Autodesk.Aec.UI.Ribbon
 {
     public static class AecRibbonServices

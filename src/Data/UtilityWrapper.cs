@@ -16,6 +16,8 @@ using Autodesk.Aec.ApplicationServices;
 using Autodesk.Aec.Arch.DatabaseServices;
 
 using Core = Autodesk.AutoCAD.ApplicationServices.Core;
+using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
+using Utility = Autodesk.Aec.Arch.DatabaseServices.Utility;
 
 namespace Autodesk.Aec.UI.Ribbon.Data
 {
