@@ -352,14 +352,23 @@ namespace Autodesk.Aec.UI.Ribbon
                 }
                 else if (Autodesk.Aec.UI.Ribbon.Data.EIPProps.Contain(hiddenId))
                 {
-                    // IsSelected_HostEvent is removed for every EIP tab. The per-tab handlers
-                    // below are removed only for the DWO and wall roof floor line tabs.
+                    // IsSelected_HostEvent is removed for every EIP tab, then the tab's own handler.
                     hiddenTab.HostEvent -=
                        new EventHandler<HostEventArgs>(Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings.EIPProps.IsSelected_HostEvent);
                     if (hiddenId == "AECID_IPE_DWOTab")
                     {
                         hiddenTab.Activated -=
                             new EventHandler(Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings.EIPProps.DOW_EIPTab_ActivatedEvent);
+                    }
+                    if (hiddenId == "AECID_IPE_SlabTab")
+                    {
+                        hiddenTab.Activated -=
+                            new EventHandler(Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings.EIPProps.Slab_EIPTab_ActivatedEvent);
+                    }
+                    if (hiddenId == "AECID_IPE_SlabEdgeProfileTab")
+                    {
+                        hiddenTab.Activated -=
+                            new EventHandler(Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings.EIPProps.SlabEdgeProfile_EIPTab_ActivatedEvent);
                     }
                     if (hiddenId == "AECID_IPE_WallRoofFloorLineTab")
                     {
@@ -437,7 +446,7 @@ namespace Autodesk.Aec.UI.Ribbon
                 {
                     // This DropDownOpened portion is a work around to refresh the ui of the slab modifiers 
                     // texts while RapidRBN doesn't support this yet.
-                    RibbonSplitButton rsb = hiddenTab.FindItem("AECID_RoofSlabBodyModifiers")
+                    RibbonSplitButton rsb = hiddenTab.FindItem("AECID_RoofSlabBodyModifier")
                         as RibbonSplitButton;
                     if (rsb != null)
                         rsb.DropDownOpened -= new EventHandler<EventArgs>(Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings.CommonProperties.RoofSlabBodyModifierSplitBtn_DropDownOpened);
