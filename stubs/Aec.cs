@@ -17,15 +17,13 @@ namespace Autodesk.Aec.DatabaseServices
         internal Db.ObjectId BaseId { get; private set; }
     }
 
-    public class ObjectIdCollection : IEnumerable
+    public class ObjectIdCollection
     {
         private readonly List<ObjectId> m_Ids = new List<ObjectId>();
 
         public int Count { get { return m_Ids.Count; } }
 
         public void Add(ObjectId id) { m_Ids.Add(id); }
-
-        public IEnumerator GetEnumerator() { return m_Ids.GetEnumerator(); }
     }
 
     internal static class Objects
@@ -101,8 +99,6 @@ namespace Autodesk.Aec.DatabaseServices
     public class DisplayRepresentationIdCollection : IEnumerable
     {
         private readonly List<Db.ObjectId> m_Ids = new List<Db.ObjectId>();
-
-        public int Count { get { return m_Ids.Count; } }
 
         /// <summary>Host side.</summary>
         public void Add(Db.ObjectId id) { m_Ids.Add(id); }

@@ -62,15 +62,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         private object m_Value;
 
-        internal SystemVariable(string name, object value)
+        internal SystemVariable(object value)
         {
-            Name = name;
             m_Value = value;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        public string Name { get; private set; }
 
         public object Value
         {
@@ -92,7 +89,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal SystemVariableCollection()
         {
             foreach (string name in new[] { "COLORTHEME", "CVPORT", "ANNOSELECTED" })
-                m_Variables[name] = new SystemVariable(name, (short)0);
+                m_Variables[name] = new SystemVariable((short)0);
             m_Variables["CVPORT"].Value = (short)2;
         }
 
@@ -112,7 +109,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             SystemVariable variable = this[name];
             if (variable == null)
-                m_Variables[name] = variable = new SystemVariable(name, value);
+                m_Variables[name] = variable = new SystemVariable(value);
             else
                 variable.Value = value;
             if (PropertyChanged != null)
@@ -238,8 +235,6 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly ObjectId[] m_Ids;
 
         internal SelectionSet(ObjectId[] ids) { m_Ids = ids; }
-
-        public int Count { get { return m_Ids.Length; } }
 
         public ObjectId[] GetObjectIds() { return (ObjectId[])m_Ids.Clone(); }
     }

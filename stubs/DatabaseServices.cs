@@ -10,8 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum OpenMode
     {
         ForRead,
-        ForWrite,
-        ForNotify
+        ForWrite
     }
 
     /// <summary>Names one object of a Database. Every object of every drawing has its own value.</summary>
@@ -41,7 +40,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public IntPtr OldIdPtr { get { return m_Value; } }
+        internal IntPtr Value { get { return m_Value; } }
 
         public bool IsNull { get { return m_Value == IntPtr.Zero; } }
 
@@ -172,7 +171,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>An annotation scale; its UniqueIdentifier is the value of its ObjectId.</summary>
     public class AnnotationScale : DBObject
     {
-        public IntPtr UniqueIdentifier { get { return ObjectId.OldIdPtr; } }
+        public IntPtr UniqueIdentifier { get { return ObjectId.Value; } }
     }
 
     /// <summary>Custom object snap modes, turned on and off by name.</summary>
