@@ -233,7 +233,7 @@ public class JobTests : IDisposable
         List<string> raised = Raised(Common);
         RibbonSplitButton zoneBtn = Split(CommonProperties.SpaceZoneSplitBtnId, CommonProperties.SpaceZoneDetachFromBtnId);
         zoneBtn.Items[0].IsEnabled = false;
-        RibbonTab tab = h.Open(h.Tab("ACA.AECID_Contextual_SpaceTab", zoneBtn));
+        h.Open(h.Tab("ACA.AECID_Contextual_SpaceTab", zoneBtn));
 
         zoneBtn.OpenDropDown();
 

@@ -14,6 +14,7 @@ using AecUtility = Autodesk.Aec.DatabaseServices.Utility;
 using Core = Autodesk.AutoCAD.ApplicationServices.Core;
 using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 using ObjectIdCollection = Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection;
+using Plugin = Autodesk.Aec.UI.Ribbon.ApplicationServices.Application;
 
 /// <summary>The rules and branches the jobs rest on.</summary>
 public class RuleTests : IDisposable
@@ -42,7 +43,7 @@ public class RuleTests : IDisposable
         h.Show(eipTab);
         h.Open(wallTab);
         h.Open(roofTab);
-        List<string> raised = Raised(Plugin.EIPProps);
+        List<string> raised = Raised(Plugin.UIBindings.EIPProps);
 
         h.Hide(wallTab, roofTab, eipTab);
         h.PaletteSet.RibbonControl.ActiveTab = eipTab;
@@ -223,10 +224,5 @@ public class RuleTests : IDisposable
 
         h.Show(wallTab);
         Assert.Equal(new[] { "AvailableWallEndcapStyleNames", "IsWallJustificationLineDisplayed", "IsWallJustificationOsnapEnabled" }, raised);
-    }
-
-    private static Autodesk.Aec.UI.Ribbon.Data.DataBindings Plugin
-    {
-        get { return Autodesk.Aec.UI.Ribbon.ApplicationServices.Application.UIBindings; }
     }
 }
