@@ -111,11 +111,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             TransactionManager = new TransactionManager();
             TileMode = true;
+            Cannoscale = new AnnotationScale();
+            Add(Cannoscale);
         }
 
         public TransactionManager TransactionManager { get; private set; }
 
-        /// <summary>The current annotation scale.</summary>
+        /// <summary>The current annotation scale: at first the drawing's own one; the host side can set another.</summary>
         public AnnotationScale Cannoscale { get; set; }
 
         /// <summary>True while the drawing shows model space in tiled viewports.</summary>

@@ -91,9 +91,7 @@ public class JobTests : IDisposable
     public void Job05_AnnotationScaling_AllSelectedObjectsDecide()
     {
         ObjectId scale50 = h.Add(new AnnotationScale());
-        AnnotationScale current = new AnnotationScale();
-        ObjectId scale100 = h.Add(current);
-        h.Db.Cannoscale = current;
+        ObjectId scale100 = h.Db.Cannoscale.ObjectId;
         ObjectId a = h.Add(new MultiViewBlockReference());
         ObjectId b = h.Add(new MultiViewBlockReference());
         AecUtility.SetSupportedAnnotationScales(a, new ObjectIdCollection(new[] { scale50, scale100 }));

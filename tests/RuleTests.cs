@@ -78,9 +78,6 @@ public class RuleTests : IDisposable
     [Fact]
     public void AnnotationScaling_PaperSpaceNoScalesOneScaleAndEmptySelection()
     {
-        AnnotationScale current = new AnnotationScale();
-        h.Add(current);
-        h.Db.Cannoscale = current;
         ObjectId other = h.Add(new AnnotationScale());
         ObjectId oneScale = h.Add(new MultiViewBlockReference());
         ObjectId noScales = h.Add(new MultiViewBlockReference());
