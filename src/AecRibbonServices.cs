@@ -20,8 +20,8 @@ namespace Autodesk.Aec.UI.Ribbon
         /// </summary>
         private const int intervalCount = 200;
         /// <summary>
-        /// Zero means no Idle call has been handled yet. A positive value is the TickCount of the
-        /// last raised host event.
+        /// Zero means no Idle call has been handled yet. Any other value is the TickCount of the
+        /// last raised host event; the difference stays right when TickCount wraps to negative.
         /// </summary>
         private static int mnLastIdleTickCount = 0;
         public static void RegisterPaletteSetEventHandler()
@@ -145,8 +145,7 @@ namespace Autodesk.Aec.UI.Ribbon
         {
             //Idle event is dispatched very frequently and frequent update is unnecessary and could cause performance issue.
             //check the tick count to ensure that it is raised at a reasonable frequency.
-            if (mnLastIdleTickCount > 0 &&
-               System.Environment.TickCount > 0 &&
+            if (mnLastIdleTickCount != 0 &&
                System.Environment.TickCount - mnLastIdleTickCount < intervalCount)
                 return;
 
