@@ -735,6 +735,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (bodyModifierSplitBtn != null)
                 {
+                    bodyModifierSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(StairBodyModifierSplitBtn_DropDownOpened);
                     bodyModifierSplitBtn.DropDownOpened += new EventHandler<EventArgs>(StairBodyModifierSplitBtn_DropDownOpened);
                 }
 
@@ -742,6 +743,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (interferenceConditionSplitBtn != null)
                 {
+                    interferenceConditionSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(StairInterferenceConditionSplitBtn_DropDownOpened);
                     interferenceConditionSplitBtn.DropDownOpened += new EventHandler<EventArgs>(StairInterferenceConditionSplitBtn_DropDownOpened);
                 }
             }
@@ -1332,6 +1334,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (bodyModifierSplitBtn != null)
                 {
+                    bodyModifierSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(MemberBodyModifierSplitBtn_DropDownOpened);
                     bodyModifierSplitBtn.DropDownOpened += new EventHandler<EventArgs>(MemberBodyModifierSplitBtn_DropDownOpened);
                 }
 
@@ -1339,6 +1342,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (interferenceConditionSplitBtn != null)
                 {
+                    interferenceConditionSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(MemberInterferenceConditionSplitBtn_DropDownOpened);
                     interferenceConditionSplitBtn.DropDownOpened += new EventHandler<EventArgs>(MemberInterferenceConditionSplitBtn_DropDownOpened);
                 }
 
@@ -1346,6 +1350,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
                 
                 if (trimPlanesBtn != null)
                 {
+                    trimPlanesBtn.HostEvent -= new EventHandler<HostEventArgs>(MemberTrimPlanesBtn_HostEvent);
                     trimPlanesBtn.HostEvent += new EventHandler<HostEventArgs>(MemberTrimPlanesBtn_HostEvent);
                 }
 
@@ -1614,6 +1619,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
                 RibbonSplitButton zoneSplitBtn = tab.FindItem(SpaceZoneSplitBtnId) as RibbonSplitButton;
                 if (zoneSplitBtn != null)
                 {
+                    zoneSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(zoneSplitBtn_DropDownOpened);
                     zoneSplitBtn.DropDownOpened += new EventHandler<EventArgs>(zoneSplitBtn_DropDownOpened);
                 }
             }
@@ -2120,6 +2126,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (bodyModifierSplitBtn != null)
                 {
+                    bodyModifierSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(SlabBodyModifierSplitBtn_DropDownOpened);
                     bodyModifierSplitBtn.DropDownOpened += new EventHandler<EventArgs>(SlabBodyModifierSplitBtn_DropDownOpened);
                 }
 
@@ -2127,6 +2134,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (interferenceConditionSplitBtn != null)
                 {
+                    interferenceConditionSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(SlabInterferenceConditionSplitBtn_DropDownOpened);
                     interferenceConditionSplitBtn.DropDownOpened += new EventHandler<EventArgs>(SlabInterferenceConditionSplitBtn_DropDownOpened);
                 }
             }
@@ -2160,6 +2168,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (bodyModifierSplitBtn != null)
                 {
+                    bodyModifierSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(RoofSlabBodyModifierSplitBtn_DropDownOpened);
                     bodyModifierSplitBtn.DropDownOpened += new EventHandler<EventArgs>(RoofSlabBodyModifierSplitBtn_DropDownOpened);
                 }
 
@@ -2167,6 +2176,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 if (interferenceConditionSplitBtn != null)
                 {
+                    interferenceConditionSplitBtn.DropDownOpened -= new EventHandler<EventArgs>(RoofSlabInterferenceConditionSplitBtn_DropDownOpened);
                     interferenceConditionSplitBtn.DropDownOpened += new EventHandler<EventArgs>(RoofSlabInterferenceConditionSplitBtn_DropDownOpened);
                 }
             }

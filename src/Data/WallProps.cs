@@ -76,6 +76,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
             RibbonSplitButton splitBtn = tab.FindItem(splitBtnId) as RibbonSplitButton;
             if (splitBtn != null)
             {
+                splitBtn.DropDownOpened -= handler;
                 splitBtn.DropDownOpened += handler;
             }
         }
