@@ -1690,7 +1690,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
                             // Only a space with a Custom boundary offset whose plan display
                             // representation is visible turns ShowEditBoundaries on; one such
                             // space is enough.
-                            if (space.BoundaryOffsetType == SpaceBoundaryOffsetType.Custom)
+                            if (space != null && space.BoundaryOffsetType == SpaceBoundaryOffsetType.Custom)
                             {
                                 if (Autodesk.Aec.DatabaseServices.DisplayRepresentation.IsVisible(
                                         AecRibbonUtils.GetDispRepId("AecDbDispRepSpacePlan").ObjectClass, id))
