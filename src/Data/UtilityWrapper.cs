@@ -264,7 +264,8 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         ~UtilityWrapper()
         {
             RibbonPaletteSet ribPaletteSet = RibbonServices.RibbonPaletteSet;
-            ribPaletteSet.ContextualTabDisplayed -= (ribbonPaletteSet_ContextualTabDisplayed);
+            if (ribPaletteSet != null)
+                ribPaletteSet.ContextualTabDisplayed -= (ribbonPaletteSet_ContextualTabDisplayed);
         }
         #endregion
         #region Properties
