@@ -179,8 +179,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public delegate void DocumentDestroyedEventHandler(object sender, DocumentDestroyedEventArgs e);
 
-    public class DocumentCollection
+    /// <summary>The open drawings, in the order they were opened.</summary>
+    public class DocumentCollection : System.Collections.IEnumerable
     {
+        private readonly List<Document> m_Documents = new List<Document>();
+
         public event DocumentCollectionEventHandler DocumentCreated;
 
         public event DocumentCollectionEventHandler DocumentActivated;
@@ -195,6 +198,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document Add()
         {
             Document document = new Document(new Database());
+            m_Documents.Add(document);
             if (DocumentCreated != null)
                 DocumentCreated(this, new DocumentCollectionEventArgs(document));
             return document;
@@ -214,11 +218,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>Host side: closes the drawing; no drawing is active after closing the active one.</summary>
         public void Close(Document document)
         {
+            m_Documents.Remove(document);
             if (MdiActiveDocument == document)
                 MdiActiveDocument = null;
             if (DocumentDestroyed != null)
                 DocumentDestroyed(this, new DocumentDestroyedEventArgs());
         }
+
+        public System.Collections.IEnumerator GetEnumerator() { return m_Documents.GetEnumerator(); }
     }
 }
 

@@ -100,7 +100,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
         /// <summary>
         /// Command handlers are attached per document. Documents created after construction get
-        /// them here; the constructor attaches them to the document active at that time.
+        /// them here; the constructor attaches them to every document open at that time.
         /// </summary>
         void docMan_DocumentCreated(object sender, DocumentCollectionEventArgs e)
         {
@@ -242,8 +242,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
                 sel.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(selectionChanged);
             }
 
-            Document doc = Core.Application.DocumentManager.MdiActiveDocument;
-            if(doc!=null)
+            foreach (Document doc in docMan)
             {
                 doc.CommandEnded+=new CommandEventHandler(doc_CommandEnded);
                 doc.CommandWillStart+=new CommandEventHandler(doc_CommandWillStart);
