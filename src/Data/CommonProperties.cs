@@ -218,15 +218,15 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         {
             var ids = AecRibbonUtils.getCurrentSelectionSet();
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            var virtId = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("ANNOSELECTED");
+            var annoSelected = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("ANNOSELECTED");
             // With an empty selection, no active document or no ANNOSELECTED value, all four flags
             // keep their previous values.
-            if (ids.Count < 1 || doc == null || virtId == null)
+            if (ids.Count < 1 || doc == null || annoSelected == null)
                 return;
 
             // In paper space, or when ANNOSELECTED is zero or negative, every annotation scale
             // button is switched off without looking at the objects.
-            if (AecRibbonUtils.IsPaperSpace(doc.Database) || Convert.ToInt32(virtId) <= 0)
+            if (AecRibbonUtils.IsPaperSpace(doc.Database) || Convert.ToInt32(annoSelected) <= 0)
             {
                 AnnotationScaling = AddCurrentScale = RemoveCurrentScale = SyncMultiScale = false;
                 return;
@@ -2202,15 +2202,15 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         /// </summary>
         public void MassElementTab_HostEvent(object sender, EventArgs e)
         {
-            var docMgr = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            if (docMgr == null)
+            var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (doc == null)
                 return;
 
             Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection ids = AecRibbonUtils.getCurrentSelectionSet();
             if (ids == null || ids.Count < 1)
                 return;
 
-            Autodesk.AutoCAD.DatabaseServices.Database db = docMgr.Database;
+            Autodesk.AutoCAD.DatabaseServices.Database db = doc.Database;
             Autodesk.AutoCAD.DatabaseServices.TransactionManager tm = db.TransactionManager;
             using (Autodesk.AutoCAD.DatabaseServices.Transaction ts = tm.StartOpenCloseTransaction())
             {
