@@ -761,7 +761,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
         public void StairInterferenceConditionSplitBtn_DropDownOpened(object sender, EventArgs e)
         {
-            UpdateCount(StairInterferenceConditionSplitBtnId, StairInterferenceCountBtnId, InterferenceCountStrResId, StairInterfenceCount);
+            UpdateCount(StairInterferenceConditionSplitBtnId, StairInterferenceCountBtnId, InterferenceCountStrResId, StairInterferenceCount);
         }
 
         /// <summary>
@@ -987,7 +987,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         /// <summary>
         /// Same rules as StairBodyModifierCount, applied to interferences.
         /// </summary>
-        private int StairInterfenceCount
+        private int StairInterferenceCount
         {
             get
             {
@@ -1074,7 +1074,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
         public void MVBlockTab_HostEvent(object sender, EventArgs e)
         {
-            RefreshMVBlockModifyPanelDate();
+            RefreshMVBlockModifyPanelData();
         }
 
         public bool IsEnabledTagRelease
@@ -1162,7 +1162,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         /// reference. An empty selection leaves every button state as it was. The edit button
         /// states come from the first selected item alone.
         /// </summary>
-        private void RefreshMVBlockModifyPanelDate()
+        private void RefreshMVBlockModifyPanelData()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             if (null == doc)
@@ -1216,10 +1216,10 @@ namespace Autodesk.Aec.UI.Ribbon.Data
 
                 // This runs after the transaction block, so the edit buttons are still updated
                 // when the anchor check threw.
-                IDataItem selecteItem = selectSet[0] as IDataItem;
-                if (selecteItem != null)
+                IDataItem selectedItem = selectSet[0] as IDataItem;
+                if (selectedItem != null)
                 {
-                    ObjectId objId = selecteItem.ObjectId;
+                    ObjectId objId = selectedItem.ObjectId;
                     if (!objId.IsNull)
                     {
                         // A null edit state is treated as no grip edit in progress.
@@ -1573,7 +1573,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
         /// shown as "*". The resource string is a string.Format template whose {0} receives the
         /// count. For a template "{0} items", 3 gives "3 items" and -1 gives "* items".
         /// </summary>
-        internal static void UpdateCount(string splitBtnId, string countBtnId, string resoruceId, int count)
+        internal static void UpdateCount(string splitBtnId, string countBtnId, string resourceId, int count)
         {
             RibbonPaletteSet rps = RibbonServices.RibbonPaletteSet;
             RibbonControl rc = rps.RibbonControl;
@@ -1600,7 +1600,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
             // If no count button is found, the text is left as it was and no error is raised.
             if (countRcb != null)
             {
-                string template = StringResourceManager.GetString(resoruceId);
+                string template = StringResourceManager.GetString(resourceId);
                 string strCount = "*";
                 if (count != -1)
                     strCount = count.ToString();
