@@ -126,15 +126,15 @@ namespace Autodesk.Aec.UI.Ribbon
             // The ribbon palette set raises HostEvent to the ribbon as a routed event. Tab
             // handlers receive the Idle or ContextualTabDisplayed sender and args through
             // OriginalSender and OriginalEventArgs.
-            HostEventArgs e1 = new HostEventArgs();
-            e1.RoutedEvent = RibbonControl.HostEventEvent;
-            e1.Source = RibbonServices.RibbonPaletteSet;
-            e1.OriginalSender = sender;
-            e1.OriginalEventArgs = e;
-            e1.Target = RibbonHostEventTargets.Ribbon;
+            HostEventArgs hostEventArgs = new HostEventArgs();
+            hostEventArgs.RoutedEvent = RibbonControl.HostEventEvent;
+            hostEventArgs.Source = RibbonServices.RibbonPaletteSet;
+            hostEventArgs.OriginalSender = sender;
+            hostEventArgs.OriginalEventArgs = e;
+            hostEventArgs.Target = RibbonHostEventTargets.Ribbon;
             // RibbonPaletteSet is read without a null check. This relies on the palette set still
             // existing whenever Idle or ContextualTabDisplayed fires.
-            RibbonServices.RibbonPaletteSet.OnHostEvent(RibbonServices.RibbonPaletteSet, e1);
+            RibbonServices.RibbonPaletteSet.OnHostEvent(RibbonServices.RibbonPaletteSet, hostEventArgs);
         }
 
         /// <summary>
