@@ -619,8 +619,7 @@ namespace Autodesk.Aec.UI.Ribbon.Data
                     IsEnabledRailingRelease = isEnabledRailingRelease;
 
                     // The empty check at the top of the method guarantees that ids[0] exists.
-                    ObjectId id2 = ids[0];
-                    using (Railing selectedRailing = ts.GetObject(id2, AutoCAD.DatabaseServices.OpenMode.ForRead) as Railing)
+                    using (Railing selectedRailing = ts.GetObject(ids[0], AutoCAD.DatabaseServices.OpenMode.ForRead) as Railing)
                     {
                         if (selectedRailing == null)
                             return;
