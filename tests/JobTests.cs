@@ -19,7 +19,7 @@ using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 using ObjectIdCollection = Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection;
 using Plugin = Autodesk.Aec.UI.Ribbon.ApplicationServices.Application;
 
-/// <summary>One test for each job of shared/JOBS.md, numbered as there.</summary>
+/// <summary>One test for each job of the plug-in.</summary>
 public class JobTests : IDisposable
 {
     private readonly Host h = new Host();
@@ -27,7 +27,7 @@ public class JobTests : IDisposable
     public void Dispose() { h.Dispose(); }
 
     [Fact]
-    public void Job01_Start_HooksTheRibbonOnce_AndTerminateUnhooks()
+    public void Start_HooksTheRibbonOnce_AndTerminateUnhooks()
     {
         RibbonTab tab = h.Tab("ACA.AECID_Contextual_ZoneTab");
         int hostEvents = 0;
@@ -44,7 +44,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job02_TabRouting_AttachesOnDisplay_DetachesOnHide()
+    public void TabRouting_AttachesOnDisplay_DetachesOnHide()
     {
         List<string> raised = Raised(Common);
         RibbonTab prefixed = h.Tab("ACA.AECID_Contextual_StairTab");
@@ -60,7 +60,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job03_Idle_ReachesTheRibbon_AtMostOncePer200ms()
+    public void Idle_ReachesTheRibbon_AtMostOncePer200ms()
     {
         RibbonTab tab = h.Tab("ACA.AnyTab");
         int hostEvents = 0;
@@ -76,7 +76,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job04_InPlaceEdit_CachesTheEditorInProgress()
+    public void InPlaceEdit_CachesTheEditorInProgress()
     {
         AecRibbonUtils.CachedEditorNameID = AecRibbonUtils.EditorNameID.None;
         ObjectId editor = h.Add(new DBObject("AecDbInPlaceEditSlab"));
@@ -88,7 +88,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job05_AnnotationScaling_AllSelectedObjectsDecide()
+    public void AnnotationScaling_AllSelectedObjectsDecide()
     {
         ObjectId scale50 = h.Add(new AnnotationScale());
         ObjectId scale100 = h.Db.Cannoscale.ObjectId;
@@ -108,7 +108,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job06_BuildingSectionLine_ReleaseAndSectionedBody()
+    public void BuildingSectionLine_ReleaseAndSectionedBody()
     {
         h.Select(h.Add(new BuildingSectionLine { IsLiveSectionEnabled = false }));
         AecUtility.SetSectionedBodyDisplayDisabled(h.Db, true);
@@ -120,7 +120,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job07_DimensionGroup_ButtonStates()
+    public void DimensionGroup_ButtonStates()
     {
         ObjectId first = h.Add(new Dimension { HasExtensionLineOverride = true, HasTextPositionOverride = true, HasWeakWallComponentPoints = true, AllowEditOverrides = true });
         ObjectId second = h.Add(new Dimension { HasExtensionLineOverride = true, HasWeakWallComponentPoints = true, IsInEditOverrideMode = true });
@@ -138,7 +138,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job08_Railing_AnchoredWithProfiledStyle()
+    public void Railing_AnchoredWithProfiledStyle()
     {
         RailingStyle style = new RailingStyle();
         style.GuardrailTemplate.ShapeType = RailingComponentShapeType.Profile;
@@ -153,7 +153,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job09_Stair_CountsAndButtons()
+    public void Stair_CountsAndButtons()
     {
         Stair stair = new Stair { InterferencesCount = 2 };
         stair.BodyModifiers.Add(h.Add(new DBObject()));
@@ -182,7 +182,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job10_Tag_ReleaseAndEditButtons()
+    public void Tag_ReleaseAndEditButtons()
     {
         h.Select(h.Add(new MultiViewBlockReference { IsAnchored = true }));
 
@@ -194,7 +194,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job11_StructuralMember_PanelAndCounts()
+    public void StructuralMember_PanelAndCounts()
     {
         ObjectId beam = h.Add(new Member { MemberType = MemberType.Beam, BodyModifierCount = 2, InterferencesCount = 1, TrimPlaneCount = 4 });
         ObjectId column = h.Add(new Member { MemberType = MemberType.Column, BodyModifierCount = 2, InterferencesCount = 3, TrimPlaneCount = 4 });
@@ -217,7 +217,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job12_Space_ZoneBoundariesSurfacesAndDetach()
+    public void Space_ZoneBoundariesSurfacesAndDetach()
     {
         DisplaySet set = new DisplaySet();
         set.DisplayRepresentationIds.Add(h.Add(new DisplayRepresentation("AecDbDispRepSpacePlan")));
@@ -243,7 +243,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job13_Zone_HasZoneOrSpaceAttached()
+    public void Zone_HasZoneOrSpaceAttached()
     {
         Zone zone = new Zone();
         zone.ZoneIds.Add(h.Add(new Zone()));
@@ -255,7 +255,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job14_SlabAndRoofSlab_CountsAndButtons()
+    public void SlabAndRoofSlab_CountsAndButtons()
     {
         SlabBase slab = new SlabBase { CustomGeometryBodyCount = 3, InterferencesCount = 1 };
         slab.Face.Loops.Add(new SlabLoop { SegmentCount = 4 });
@@ -283,7 +283,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job15_MassElement_ProfileEditInPlace()
+    public void MassElement_ProfileEditInPlace()
     {
         h.Select(h.Add(new MassElement { ShapeType = ShapeType.Extrusion, ProfileId = h.Add(new DBObject()) }));
 
@@ -293,7 +293,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job16_Wall_FiveCounts()
+    public void Wall_FiveCounts()
     {
         ObjectId w1 = h.Add(new Wall { SweepCount = 1, PlanModifierCount = 2, BodyModifierCount = 3, InterferencesCount = 4, CleanupOverrideCount = 5 });
         ObjectId w2 = h.Add(new Wall { SweepCount = 1, PlanModifierCount = 2, BodyModifierCount = 3, InterferencesCount = 4, CleanupOverrideCount = 6 });
@@ -317,7 +317,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job17_InPlaceEditTabs_SelectionAndEditor()
+    public void InPlaceEditTabs_SelectionAndEditor()
     {
         EIPProps eip = Plugin.UIBindings.EIPProps;
         InplaceEditorUtilities.SetInplaceEditor(h.Db, h.Add(new DBObject("AecDbInPlaceEditDoorWindowOpening")));
@@ -334,7 +334,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job18_JoinFacesAndSlabEdgeButtons()
+    public void JoinFacesAndSlabEdgeButtons()
     {
         ObjectId freeForm = h.Add(new MassElement { ShapeType = ShapeType.FreeForm });
         ObjectId slab = h.Add(new SlabBase());
@@ -353,7 +353,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job19_WallJustificationOsnap_GetAndSet()
+    public void WallJustificationOsnap_GetAndSet()
     {
         UtilityWrapper wrapper = new UtilityWrapper();
 
@@ -366,7 +366,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job20_WallJustificationLine_ReadFromDisplaySet_SetSendsToggle()
+    public void WallJustificationLine_ReadFromDisplaySet_SetSendsToggle()
     {
         UtilityWrapper wrapper = new UtilityWrapper();
         DrawingSetupVariables.GetInstance(h.Db, true);
@@ -383,7 +383,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job21_EndcapStyleLists_AndComboRefresh()
+    public void EndcapStyleLists_AndComboRefresh()
     {
         UtilityWrapper wrapper = new UtilityWrapper();
         h.Add(new WallEndcapStyle { Name = "Standard" });
@@ -399,7 +399,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job22_Renovation_StateAndCommands()
+    public void Renovation_StateAndCommands()
     {
         UtilityWrapper wrapper = new UtilityWrapper();
         List<string> raised = Raised(wrapper);
@@ -413,7 +413,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job23_UtilityWrapper_RefreshNotifications()
+    public void UtilityWrapper_RefreshNotifications()
     {
         UtilityWrapper wrapper = new UtilityWrapper();
         List<string> raised = Raised(wrapper);
